@@ -101,7 +101,7 @@ public class Player : MonoBehaviour
         {
             // Icons 2, 1, 0 are greyed right to left; this assumes three icons and maxhp 3, so hp
             // 2 greys index 2 and hp 1 greys 2 and 1.
-            for (int i = 0; i < 4 - hp; i++)
+            for (int i = 0; i < 3 - hp; i++)
             {
                 hpSymbols[2-i].color = new Color(0.2f, 0.2f, 0.2f);
             }
@@ -114,9 +114,8 @@ public class Player : MonoBehaviour
         {
             hp += 1;
         }
-        // Whitens indices 0 to hp-2; with hp 3 only 0 and 1, so the rightmost greyed icon stays
-        // grey.
-        for(int i = 0; i < hp - 1; i++)
+        // Whitens indices 0 to hp-1, one icon for each hp.
+        for(int i = 0; i < hp; i++)
         {
             hpSymbols[i].color = Color.white;
         }

@@ -70,4 +70,50 @@ public class GameTests
         Program.Do("1");
         Assert.NotNull(GameObject.Find("Win Panel"));
     }
+
+    [Fact]
+    public void EveryFourthWaveBringsAnHpPickupThatHealsUpToMaxhpOrGoesAfterTenSeconds()
+    {
+        Program.Do("61");
+        for (int wave = 1; wave <= 4; wave++)
+        {
+            Assert.Equal(wave == 4, GameObject.Find("Hp(Clone)") != null);
+            Kill();
+            Program.Do("60");
+        }
+        Program.Do("12 w");
+        Assert.Null(GameObject.Find("Hp(Clone)"));
+        Fire(At("Player"), true);
+        Program.Do("1");
+        Assert.Equal("wwg", Icons());
+        Object.Instantiate(Program.hpPickup);
+        Program.Do("1");
+        Assert.Equal("www", Icons());
+        Program.Do("20 a");
+        Object.Instantiate(Program.hpPickup);
+        Program.Do("600");
+        Assert.NotNull(GameObject.Find("Hp(Clone)"));
+        Program.Do("1");
+        Assert.Null(GameObject.Find("Hp(Clone)"));
+    }
+
+    [Fact]
+    public void EnemyBulletsTakeHpAndClearTheBulletsUntilThePlayerDies()
+    {
+        Program.Do("1");
+        foreach (string icons in new[] { "wwg", "wgg" })
+        {
+            Fire(At("Player"), false);
+            Fire(At("Player"), true);
+            Program.Do("1");
+            Assert.Equal((icons, 0, 55 / 255f), (Icons(), Bullets().Length, GameObject.Find("Player").GetComponent<SpriteRenderer>().color.a));
+        }
+        Assert.Null(GameObject.Find("Death Panel"));
+        Fire(At("Player"), true);
+        Program.Do("1");
+        Assert.Equal((3, 1), (Count("sound: Player Hit"), Count("sound: Death")));
+        Assert.Null(GameObject.Find("Player"));
+        Assert.NotNull(GameObject.Find("Death Effect(Clone)"));
+        Assert.NotNull(GameObject.Find("Death Panel"));
+    }
 }
