@@ -54,6 +54,16 @@ public class GameTests
     }
 
     [Fact]
+    public void MenuButtonsLoadTheirScenesAndQuitEndsTheProgram()
+    {
+        Console.SetIn(new StringReader("StartGame\nMainMenu\nQuit\n60\n"));
+        float time = Time.time;
+        Program.Main();
+        Assert.Equal((3, 2, 1), (Count("scene loaded: Main Menu"), Count("scene loaded: SampleScene"), Count("quit")));
+        Assert.Equal(time + 4 * Time.deltaTime, Time.time, 4);
+    }
+
+    [Fact]
     public void WavesComeASecondApartThenTheWinPanelShows()
     {
         Program.Do("60");
@@ -98,6 +108,78 @@ public class GameTests
     }
 
     [Fact]
+    public void WasdMoveThePlayerAtMovementSpeedInsideThePlayAreaSlowedWhileLeftShiftIsHeld()
+    {
+        Move("30 w,d", 2.5f, -0.5f);
+        Program.Do("1 left shift");
+        Move("30 s,a,left shift", 1.25f, -1.75f);
+        Move("30 d", 3.75f, -1.75f);
+        Program.Do("200 s,a");
+        Assert.InRange(At("Player").x, -8.2f - 1 / 12f, -8.2f);
+        Assert.InRange(At("Player").y, -4.5f - 1 / 12f, -4.5f);
+        Program.Do("300 w,d");
+        Assert.InRange(At("Player").x, 8.2f, 8.2f + 1 / 12f);
+        Assert.InRange(At("Player").y, 4f, 4f + 1 / 12f);
+    }
+
+    [Fact]
+    public void SpaceFiresUpwardAtShotSpeedAtMostOncePerAttackRateWithTheShootSound()
+    {
+        Program.Do("20");
+        Program.Do("60 space");
+        Assert.Equal(4, Count("sound: Shoot"));
+        Assert.All(Bullets(), p => Assert.Equal(new Vector2(0, 10), p.vel));
+        Assert.Equal(-3 + 58 * 10 / 60f, Bullets()[0].transform.position.y, 3);
+    }
+
+    [Fact]
+    public void PlayerBulletsDamageAndFlashAnEnemyAndKillItAtHpZero()
+    {
+        Program.Do("62");
+        Enemy enemy = Enemies().Single().GetComponent<Enemy>();
+        Fire(enemy.transform.position, false);
+        Fire(enemy.transform.position, true);
+        Program.Do("1");
+        Assert.Equal((2, 55 / 255f, 1, 0), (enemy.hp, enemy.GetComponent<SpriteRenderer>().color.a, Count("sound: Enemy Hit"), Bullets().Length - 1));
+        Fire(enemy.transform.position, false, 2);
+        Program.Do("1");
+        Assert.Empty(Enemies());
+        Assert.NotNull(GameObject.Find("Death Effect(Clone)"));
+        Assert.Equal((1, 0), (Count("sound: Death"), GameObject.Find("Board").GetComponent<Board>().enemyCount));
+    }
+
+    [Fact]
+    public void EnemiesBounceWithinThePlayAreaOrStayStill()
+    {
+        Program.Do("62");
+        Object.Instantiate(Program.waves[1]);
+        GameObject[] enemies = Enemies();
+        float[] xs = new float[1500], ys = new float[1500];
+        for (int i = 0; i < 1500; i++)
+        {
+            Program.Do("1");
+            (xs[i], ys[i]) = (enemies[0].transform.position.x, enemies[1].transform.position.y);
+        }
+        Assert.Equal((-8.2f, 8.2f, -4.5f, 4f), ((float)Math.Round(xs.Min(), 1), (float)Math.Round(xs.Max(), 1), (float)Math.Round(ys.Min(), 1), (float)Math.Round(ys.Max(), 1)));
+        Assert.Equal(new Vector2(4, 3), (Vector2)enemies[2].transform.position);
+    }
+
+    [Fact]
+    public void EachAttackTypeFiresItsRedBulletsAndOtherTypesNever()
+    {
+        Program.waves.Take(3).ToList().ForEach(w => Object.Instantiate(w));
+        Program.Do("60");
+        Assert.Equal(29, Bullets().Length);
+        Program.Do("2");
+        Projectile[] bullets = Bullets();
+        Assert.All(bullets, p => Assert.Equal((true, Color.red), (p.isEnemyProjectile, p.GetComponent<SpriteRenderer>().color)));
+        Assert.Equal(30, bullets.Count(p => Math.Round(p.vel.x * p.vel.x + p.vel.y * p.vel.y, 3) == 1));
+        Assert.Single(bullets, p => p.vel.Equals(new Vector2(0, -10)));
+        Assert.Single(bullets, p => p.vel.Equals(new Vector2(2 * -p.transform.position.x, 2 * (-3 - p.transform.position.y))));
+        Assert.Equal(32, bullets.Length);
+    }
+
+    [Fact]
     public void EnemyBulletsTakeHpAndClearTheBulletsUntilThePlayerDies()
     {
         Program.Do("1");
@@ -115,5 +197,16 @@ public class GameTests
         Assert.Null(GameObject.Find("Player"));
         Assert.NotNull(GameObject.Find("Death Effect(Clone)"));
         Assert.NotNull(GameObject.Find("Death Panel"));
+    }
+
+    [Fact]
+    public void ABulletIsGoneAfterTwentySecondsAndLeavesTheBoardsList()
+    {
+        Program.Do("100 w");
+        GameObject bullet = Fire(new Vector2(-8, 0), false).gameObject;
+        Program.Do("1200");
+        Assert.Contains(bullet, GameObject.Find("Board").GetComponent<Board>().projectiles);
+        Program.Do("1");
+        Assert.DoesNotContain(bullet, GameObject.Find("Board").GetComponent<Board>().projectiles);
     }
 }
