@@ -103,9 +103,8 @@ public class Enemy : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(0.02f);
-            // Mathf.Cos and Mathf.Sin take radians, so adding 10 per shot turns the angle by 10
-            // radians, not 10 degrees.
-            Vector2 p = new Vector2(Mathf.Cos(attackDegree), Mathf.Sin(attackDegree));
+            // Mathf.Cos and Mathf.Sin take radians, so the angle in degrees is converted first.
+            Vector2 p = new Vector2(Mathf.Cos(attackDegree * Mathf.Deg2Rad), Mathf.Sin(attackDegree * Mathf.Deg2Rad));
             Projectile g = Instantiate(projectile).GetComponent<Projectile>();
             g.transform.position = transform.position;
             g.vel = p;
@@ -134,14 +133,14 @@ public class Enemy : MonoBehaviour
     }
 
     /// <summary>
-    /// Several hits in one frame can each reach hp &lt;= 0 and call Die again, lowering the board's
-    /// count once per call.
+    /// Only the hit that takes hp to 0 or below calls Die, so several hits in one frame lower the
+    /// board's count once.
     /// </summary>
     public void TakeDamage(int amount)
     {
         hp-=amount;
         StartCoroutine(Flash());
-        if(hp <= 0)
+        if(hp <= 0 && hp + amount > 0)
         {
             Die();
         }

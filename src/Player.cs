@@ -77,7 +77,7 @@ public class Player : MonoBehaviour
             // a release without a press multiplies without dividing.
             movementSpeed /= shiftSlowdown;
         }
-        else if (Input.GetKeyUp("left shift"))
+        if (Input.GetKeyUp("left shift"))
         {
             movementSpeed *= shiftSlowdown;
         }

@@ -187,6 +187,7 @@ public struct Color32
 
 public static class Mathf
 {
+    public const float Deg2Rad = (float)Math.PI / 180;
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Sin(float f) => (float)Math.Sin(f);
 }

@@ -39,11 +39,11 @@ public class GameTests
         return p;
     }
 
-    // Lets the wave's enemies start, then kills them all.
+    // Kills every enemy with two bullets that hit in the same frame.
     static void Kill()
     {
+        Enemies().ToList().ForEach(e => { Fire(e.transform.position, false, 99); Fire(e.transform.position, false, 99); });
         Program.Do("1");
-        Enemies().ToList().ForEach(e => e.GetComponent<Enemy>().TakeDamage(99));
     }
 
     static void Move(string keys, float x, float y)
