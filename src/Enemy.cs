@@ -121,9 +121,9 @@ public class Enemy : MonoBehaviour
             yield return new WaitForSeconds(1f);
             // Negating gives player minus enemy, the vector toward the player; doubling it means
             // the bullet covers that distance in half a second, so far bullets move faster.
-            float num1 = (transform.position.x - playerObject.transform.position.x)*-1; 
-            float num2 = (transform.position.y - playerObject.transform.position.y)*-1;
-            Vector2 p = new Vector2(num1*2, num2*2);
+            float toPlayerX = (transform.position.x - playerObject.transform.position.x)*-1; 
+            float toPlayerY = (transform.position.y - playerObject.transform.position.y)*-1;
+            Vector2 p = new Vector2(toPlayerX*2, toPlayerY*2);
             Projectile g = Instantiate(projectile).GetComponent<Projectile>();
             g.transform.position = transform.position;
             g.vel = p;
