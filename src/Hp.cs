@@ -6,13 +6,13 @@ public class Hp : MonoBehaviour
 {
     void Start()
     {
-        StartCoroutine(KillCount());
+        StartCoroutine(KillCountdown());
     }
 
     /// <summary>
     /// The pickup removes itself after 10 seconds if not collected.
     /// </summary>
-    IEnumerator KillCount()
+    IEnumerator KillCountdown()
     {
         yield return new WaitForSeconds(10f);
         Destroy(gameObject);

@@ -20,7 +20,7 @@ public class Projectile : MonoBehaviour
     void Start()
     {
         rb = GetComponent<Rigidbody2D>();
-        StartCoroutine(KillCount());
+        StartCoroutine(KillCountdown());
         board = GameObject.Find("Board").GetComponent<Board>();
         audioS = GameObject.Find("Audio Source").GetComponent<AudioSource>();
         board.projectiles.Add(gameObject);
@@ -34,7 +34,7 @@ public class Projectile : MonoBehaviour
         rb.MovePosition(v);
     }
 
-    IEnumerator KillCount()
+    IEnumerator KillCountdown()
     {
         // Bullets left on screen are destroyed after 20 seconds.
         yield return new WaitForSeconds(20f);
